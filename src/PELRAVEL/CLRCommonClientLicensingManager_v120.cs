@@ -40,6 +40,20 @@ namespace PELRAVEL
         public FeatureInfo() { }
     }
 
+    public class FeatureInfoCount
+    {
+        public FeatureInfo featureInfo;
+        public int count;
+
+        public FeatureInfoCount(FeatureInfo featureInfo_, int count_)
+        {
+            featureInfo = featureInfo_;
+            count = count_;
+        }
+
+        public FeatureInfoCount() { }
+    }
+
     public class ProductInfo
     {
         public string productName;
@@ -231,6 +245,11 @@ namespace PELRAVEL
         public int binaryResponseSize;
 
         public DeviceCapabilityResponse() { }
+    }
+
+    public enum SSLTypeCode
+    {
+        SSLTYPE_NONE
     }
 
     public class ConfigInfo
