@@ -15,6 +15,8 @@ ConfigInfo cfg = new ConfigInfo(".", "http://localhost:8080/fno", "http://localh
 using (CommonClientLicensingInterface cll = new CommonClientLicensingInterface(cfg))
 {
     Console.WriteLine("session opened");
+    run("entitlement details of " + entitlementId, () => cll.getEntitlementDetails(entitlementId).entitlementResponseList.Count + " entitlements");
+    run("devices query of " + activationId + ", " + deviceId, () => cll.getDevicesQuery(activationId, deviceId).Count + " devices");
 }
 Console.WriteLine("session closed");
 return 0;

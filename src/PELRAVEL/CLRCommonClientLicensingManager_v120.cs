@@ -278,8 +278,8 @@ namespace PELRAVEL
             fnoServerURL = fnoServerURL_;
             fneServerURL = fneServerURL_;
             proxyInfo = proxyInfo_;
-            // The user name and password arguments are accepted here but not stored, so those
-            // fields stay null.
+            fnoUserName = fnoUserName_;
+            fnoPassword = fnoPassword_;
             configLogFilePath = configLogFilePath_;
             dllFilePath = dllFilePath_;
             loggerOutputFilePath = loggerOutputFilePath_;
@@ -299,7 +299,8 @@ namespace PELRAVEL
             fnoServerURL = fnoServerURL_;
             fneServerURL = fneServerURL_;
             proxyInfo = proxyInfo_;
-            // As above, the user name and password arguments are not assigned.
+            fnoUserName = fnoUserName_;
+            fnoPassword = fnoPassword_;
             configLogFilePath = configLogFilePath_;
             dllFilePath = dllFilePath_;
             loggerOutputFilePath = loggerOutputFilePath_;
