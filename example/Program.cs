@@ -17,6 +17,12 @@ using (CommonClientLicensingInterface cll = new CommonClientLicensingInterface(c
     Console.WriteLine("session opened");
     run("entitlement details of " + entitlementId, () => cll.getEntitlementDetails(entitlementId).entitlementResponseList.Count + " entitlements");
     run("devices query of " + activationId + ", " + deviceId, () => cll.getDevicesQuery(activationId, deviceId).Count + " devices");
+    FeatureInfo feature = new FeatureInfo(featureName, "1.0");
+    DeviceRequest request = new DeviceRequest(new DeviceInfo(deviceId, null, null), new List<ActivationInfo> { new ActivationInfo(activationId, 1) },
+        new List<FeatureInfoCount> { new FeatureInfoCount(feature, 1) }, new Dictionary<string, string>());
+    run("activation of " + deviceId, () => "device " + cll.activateDevice(request, 1).deviceInfo.deviceId);
+    run("refresh of " + deviceId, () => "device " + cll.refreshDevice(request).deviceInfo.deviceId);
+    run("feature query of " + featureName, () => cll.queryFeaturesFromFNEServer(feature).featurePropertiesList.Count + " features");
 }
 Console.WriteLine("session closed");
 return 0;

@@ -33,7 +33,7 @@ public unsafe class ConverterTests
             Assert.Equal(("ACT-1", "2027-01-01", "30d", true, false, 3, 5), (line.activationId, line.expirationDate, line.durationTime, line.isPermanent, line.isTrustedType, line.availableCount, line.totalCount));
             ProductInfo p = Assert.Single(line.productInfoList);
             Assert.Equal(("Suite", "2.0"), (p.productName, p.productVersion));
-            Assert.Equal("EU", Assert.Single(line.dictionary, pair => pair.Key == "region").Value);
+            Assert.Equal("EU", line.dictionary["region"]);
         }
     }
 
@@ -52,6 +52,39 @@ public unsafe class ConverterTests
             Assert.Equal(new[] { "DEV-1", "DEV-2" }, list.Select(e => e.deviceId));
             Assert.Equal("EU", list.First().vendorDictionary["region"]);
             Assert.Empty(list.Last().vendorDictionary);
+        }
+    }
+
+    [Fact]
+    public void DeviceResponseKeepsDeviceInfoAndDictionary()
+    {
+        fixed (char* id = "DEV-1", type = "server", alias = "main", key = "region", value = "EU")
+        {
+            char* k = key, v = value;
+            CLL.DeviceResponse response = new CLL.DeviceResponse { deviceInfo = new CLL.DeviceInfo { deviceId = id, deviceType = type, deviceAlias = alias }, dictionary = new CLL.Dictionary { keys = &k, values = &v, size = 1 } };
+            using CLLConverter converter = new CLLConverter();
+
+            DeviceResponse result = converter.convertCLR(&response);
+            Assert.Equal(("DEV-1", "server", "main"), (result.deviceInfo.deviceId, result.deviceInfo.deviceType, result.deviceInfo.deviceAlias));
+            Assert.Equal("EU", result.dictionary["region"]);
+        }
+    }
+
+    [Fact]
+    public void QueryFeatureResponseKeepsEachFeatureWithItsCountAndDictionary()
+    {
+        fixed (char* name = "F1", ver = "2.5", exp = "2027-01-01", vendor = "v", host = "H1", start = "2026-01-01", notice = "n", key = "region", value = "EU")
+        {
+            char* k = key, v = value;
+            CLL.FeatureProperties properties = new CLL.FeatureProperties { expirationDate = exp, featureInfoCount = new CLL.FeatureInfoCount { featureInfo = new CLL.FeatureInfo { featureName = name, featureVersion = ver }, count = 4 }, vendorString = vendor, isUnlimited = true, hostIDString = host, startDate = start, notice = notice };
+            CLL.QueryFeatureResponse response = new CLL.QueryFeatureResponse { featurePropertiesList = &properties, featurePropertiesListSize = 1, dictionary = new CLL.Dictionary { keys = &k, values = &v, size = 1 } };
+            using CLLConverter converter = new CLLConverter();
+
+            QueryFeatureResponse result = converter.convertCLR(&response);
+            FeatureProperties f = Assert.Single(result.featurePropertiesList);
+            Assert.Equal(("F1", "2.5", 4), (f.featureInfoCount.featureInfo.featureName, f.featureInfoCount.featureInfo.featureVersion, f.featureInfoCount.count));
+            Assert.Equal(("2027-01-01", "v", false, true, "H1", "2026-01-01", "n"), (f.expirationDate, f.vendorString, f.isPermanent, f.isUnlimited, f.hostIDString, f.startDate, f.notice));
+            Assert.Equal("EU", result.dictionary["region"]);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using PELRAVEL;
 using Xunit;
@@ -39,5 +40,22 @@ public class SessionTests
     {
         using CommonClientLicensingInterface cll = open(fnoPassword: null);
         fails(1, () => cll.getEntitlementDetails("ENT-7"), "fnoPassword");
+    }
+
+    [Fact]
+    public void ActivationAndRefreshAreRefusedByTheFneServer()
+    {
+        using CommonClientLicensingInterface cll = open();
+        DeviceRequest request = new DeviceRequest(new DeviceInfo("DEV-7", "type", "alias"), new List<ActivationInfo> { new ActivationInfo("ACT-1", 2), new ActivationInfo("ACT-2", 3) },
+            new List<FeatureInfoCount> { new FeatureInfoCount(new FeatureInfo("F1", "1.0"), 1) }, new Dictionary<string, string> { ["region"] = "EU" });
+        fails(3, () => cll.activateDevice(request, 1), FneUrl, "DEV-7", "ACT-1 x2", "ACT-2 x3");
+        fails(3, () => cll.refreshDevice(request), FneUrl, "DEV-7", "ACT-1 x2", "ACT-2 x3");
+    }
+
+    [Fact]
+    public void FeatureQueryIsRefusedByTheFneServer()
+    {
+        using CommonClientLicensingInterface cll = open();
+        fails(3, () => cll.queryFeaturesFromFNEServer(new FeatureInfo("F1", "2.5")), FneUrl, "F1 2.5");
     }
 }
