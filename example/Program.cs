@@ -23,6 +23,7 @@ using (CommonClientLicensingInterface cll = new CommonClientLicensingInterface(c
     run("activation of " + deviceId, () => "device " + cll.activateDevice(request, 1).deviceInfo.deviceId);
     run("refresh of " + deviceId, () => "device " + cll.refreshDevice(request).deviceInfo.deviceId);
     run("feature query of " + featureName, () => cll.queryFeaturesFromFNEServer(feature).featurePropertiesList.Count + " features");
+    run("licence file query of " + licenceFile, () => cll.queryFeaturesFromFile(licenceFile, feature).featurePropertiesList.Count + " features");
 }
 Console.WriteLine("session closed");
 return 0;

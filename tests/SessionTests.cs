@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
 using PELRAVEL;
 using Xunit;
@@ -57,5 +58,15 @@ public class SessionTests
     {
         using CommonClientLicensingInterface cll = open();
         fails(3, () => cll.queryFeaturesFromFNEServer(new FeatureInfo("F1", "2.5")), FneUrl, "F1 2.5");
+    }
+
+    [Fact]
+    public void LicenceFileQueryNeedsTheFileAndIsRefused()
+    {
+        using CommonClientLicensingInterface cll = open();
+        string path = Path.GetTempFileName();
+        fails(3, () => cll.queryFeaturesFromFile(path, new FeatureInfo("F1", "2.5")), path, "F1 2.5");
+        File.Delete(path);
+        fails(2, () => cll.queryFeaturesFromFile(path, new FeatureInfo("F1", "2.5")), path);
     }
 }
