@@ -64,12 +64,12 @@ namespace PELRAVEL
 				// The struct's contents are freed before the struct itself is deleted, while the
 				// pointer still refers to live memory.
 				CLL.freeConfigInfo(configInfo);
-				CLL.delete((void*)configInfo);
+				CLL.delete(configInfo);
 			}
 			if (deviceInfo != null)
 			{
 				CLL.freeDeviceInfo(deviceInfo);
-				CLL.delete((void*)deviceInfo);
+				CLL.delete(deviceInfo);
 			}
 			if (featInfo != null)
 			{
@@ -77,7 +77,7 @@ namespace PELRAVEL
 			}
 			// Runs unconditionally, after the per-field releases.
 			CLL.destroyCLL(commonClientLicensingInterface);
-			((IDisposable)converter).Dispose();
+			converter.Dispose();
 		}
 
 		public unsafe GetEntitlementResponse getEntitlementDetails(string entitlementId, int batchSize)

@@ -14,7 +14,7 @@ namespace msclr.interop
         private unsafe void FreePointer()
         {
             // Frees the pointer through the native delete helper.
-            Module1.oe((void*)_ptr);
+            Module1.oe(_ptr);
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace msclr.interop
         {
             if (disposing)
             {
-                Module1.oe((void*)_ptr);
+                Module1.oe(_ptr);
             }
             else
             {
