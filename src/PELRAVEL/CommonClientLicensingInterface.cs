@@ -159,7 +159,7 @@ namespace PELRAVEL
 		/// Native data is released only when disposing is true, so a call with false frees nothing
 		/// and the explicit Dispose call is the only release path.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		protected virtual void Dispose(bool disposing)
 		{
 			if (disposing)
 			{
